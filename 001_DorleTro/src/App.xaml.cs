@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace DorleTro
+{
+    public partial class App : Application
+    {
+    }
+}
