@@ -22,6 +22,20 @@ namespace OverClock
     }
 
  
+    /// <summary>
+    /// Reply codes that PageTunning switches on. Each is the commandId of the reply to one
+    /// OverClockCommandID request.
+    /// </summary>
+    public enum COMMAND_ID : ushort
+    {
+        /// <summary>Reply to COMMAND_GET_PHYSICAL_CORES: the active-core count as a UInt32.</summary>
+        GET_TUNING_USENUM_EX = 0xB6,
+        /// <summary>Reply to COMMAND_GET_TUNING_CONTROL: the 35-byte control layout.</summary>
+        GET_TUNING_CONTROLSETTING_ALL_EX = 0xB7,
+        /// <summary>Reply to COMMAND_TUNING: the proposal sent back, with Result at offset 9.</summary>
+        GET_TUNING_CONTROLSETTING_EX = 0xB9,
+    }
+
     public enum LAYOUT_MODE
     {
         ADVANCED,
@@ -37,6 +51,7 @@ namespace OverClock
         CpuUtilization = 0x00000000,
         ActiveCoreCount = 0x00000004,
         MaxProcessorFrequency = 0x00000005,
+        CurrentProcessorFrequency = 0x00000006,
         PackageTemperature = 0xA0F00301,
 
     }

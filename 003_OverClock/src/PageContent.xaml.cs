@@ -352,7 +352,7 @@ namespace OverClock
                     typeof(MonitorData));
 
                 // CPU Utilization
-                if (frequency.Id == MONITOR_ID.Unspecified)
+                if (frequency.Id == MONITOR_ID.CpuUtilization)
                 {
                     CpuUtilization = frequency.Value.ToString();
                 }

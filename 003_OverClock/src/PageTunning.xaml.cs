@@ -618,9 +618,9 @@ namespace OverClock
         {
             // Each request is answered asynchronously through PipeClient_DataReceived, which fills
             // the controls and rows.
-            this.pipeClient.GetTuningControl((uint)CONTROL_ID.MULTIPLIER_DOMAIN_PROCESSOR);
-            this.pipeClient.GetTuningControl((uint)CONTROL_ID.CORE_VOLTAGE);
-            this.pipeClient.GetTuningControl((uint)CONTROL_ID.CACHE_RATIO);
+            this.pipeClient.GetTuningControl((uint)CONTROL_ID.PROCESSOR_CORE_RATIO);
+            this.pipeClient.GetTuningControl((uint)CONTROL_ID.PROCESSOR_VOLTAGE_OVERRIDE_TARGET);
+            this.pipeClient.GetTuningControl((uint)CONTROL_ID.PROCESSOR_CACHE_RATIO);
             // The core count reply triggers one control request for each active-core row.
             this.pipeClient.GetPhysicalCores();
         }
@@ -753,8 +753,8 @@ namespace OverClock
                 {
                     switch (id)
                     {
-                        case ((uint)CONTROL_ID.CORE_VOLTAGE):
-                        case ((uint)CONTROL_ID.MULTIPLIER_DOMAIN_PROCESSOR):
+                        case ((uint)CONTROL_ID.PROCESSOR_VOLTAGE_OVERRIDE_TARGET):
+                        case ((uint)CONTROL_ID.PROCESSOR_CORE_RATIO):
                         case ((uint)CONTROL_ID.CORE_RATIO_01):
                         case ((uint)CONTROL_ID.CORE_RATIO_02):
                         case ((uint)CONTROL_ID.CORE_RATIO_03):
@@ -770,10 +770,10 @@ namespace OverClock
                                 this.pipeClient.GetTuningControl(id);
                             }                            
                             break;
-                        case ((uint)CONTROL_ID.CACHE_RATIO):
+                        case ((uint)CONTROL_ID.PROCESSOR_CACHE_RATIO):
                             if (pipeClient != null)
                             {
-                                this.pipeClient.GetTuningControl((UInt32)CONTROL_ID.CACHE_RATIO);
+                                this.pipeClient.GetTuningControl((UInt32)CONTROL_ID.PROCESSOR_CACHE_RATIO);
                             }                                                       
                             break;
                     }
@@ -798,7 +798,7 @@ namespace OverClock
                 int controlType = (int)CruiserUtility.Utility.RawDeserialize(rc.Data, 31, typeof(System.Int32));
                 switch (controlSetting.Id)
                 {
-                    case (uint)CONTROL_ID.CORE_VOLTAGE:
+                    case (uint)CONTROL_ID.PROCESSOR_VOLTAGE_OVERRIDE_TARGET:
                         // Zero active voltage is shown as the localized "Default" text. Setting
                         // the slider value next reformats the text through
                         // SliderCoreVoltage_ValueChanged whenever the value actually changes.
@@ -806,7 +806,7 @@ namespace OverClock
                         this.CoreVotage = controlSetting;
                         this.SliderCoreVoltage.Value = this.CoreVotage.ActiveValue;
                         break;
-                    case (uint)CONTROL_ID.MULTIPLIER_DOMAIN_PROCESSOR:
+                    case (uint)CONTROL_ID.PROCESSOR_CORE_RATIO:
                         controlSetting.DisplayValue = controlSetting.ActiveValue.ToString();
                         // The per-core minimum can arrive before or after the processor ratio
                         // control. If it came first, it is applied here. If it comes later, the
@@ -855,7 +855,7 @@ namespace OverClock
                         }                        
 
                         break;
-                    case (uint)CONTROL_ID.CACHE_RATIO:
+                    case (uint)CONTROL_ID.PROCESSOR_CACHE_RATIO:
                         controlSetting.DisplayValue = controlSetting.ActiveValue.ToString();
                         ProcessorCacheRatio = controlSetting;
                         SliderProcessorCacheRatio.Value = ProcessorCacheRatio.ActiveValue;

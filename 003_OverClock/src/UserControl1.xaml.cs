@@ -11,7 +11,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.ComponentModel;
 using PipeClient;
-using DeviceProxy;
 using Microsoft.Win32;
 using System.Security.Principal;
 
