@@ -268,6 +268,7 @@ namespace LorreNo
             if (rdBtn.IsChecked == true && rdBtn.Name == "RadioButtonRecordedDelay")
             {
                 MacroProfile.Keys           = (KeyCollection)MacroProfile.UserInputKeys.Clone();
+                MacroProfile.DelayOption    = DelayOptions.RecordedDelay;
                 return;
             }
 
@@ -295,6 +296,7 @@ namespace LorreNo
                     MacroProfile.Keys       = new KeyCollection(keyBuffer);
                 }
 
+                MacroProfile.DelayOption    = DelayOptions.FixedDelay;
                 return;
             } 
             if (rdBtn.IsChecked == true && rdBtn.Name == "RadioButtonNoDelay")
@@ -305,6 +307,7 @@ namespace LorreNo
                 // delay can restore them.
                 keyBuffer.RemoveAll(x => x.Type   == KeyInfoType.DelayTime);
                 MacroProfile.Keys           = new KeyCollection(keyBuffer);
+                MacroProfile.DelayOption    = DelayOptions.NoDelay;
             }
         }
 
@@ -360,6 +363,10 @@ namespace LorreNo
 
                 this.mode                   = MacroKeyEditorMode.CREATE;
             }
+
+            // The stored option's button is checked, which rebuilds Keys for that option.
+            RadioButtonFixedDelay.IsChecked     = this.MacroProfile.DelayOption == DelayOptions.FixedDelay;
+            RadioButtonNoDelay.IsChecked        = this.MacroProfile.DelayOption == DelayOptions.NoDelay;
 
             double dpi  = NativeCodeLibrary.NativeCodeLib1.GetSystemDPI();
 
@@ -629,14 +636,14 @@ namespace LorreNo
 
                 for (int i = 0; i < modifyKeyIndices.Count; i++)
                 {
-                    KeyInfo commonKeyInfo       = new KeyInfo()
+                    KeyInfo modifiedKeyInfo     = new KeyInfo()
                                                   {
                                                       ScanCode      = args.ScanCode,
                                                       VKey          = args.Key,
                                                       Type          = MacroProfile.Keys[modifyKeyIndices[i]].Type
                                                   };
-                    MacroProfile.Keys[modifyKeyIndices[i]]        = commonKeyInfo;
-                    MacroProfile.UserInputKeys[modifyKeyIndices[i]]     = commonKeyInfo;
+                    MacroProfile.Keys[modifyKeyIndices[i]]        = modifiedKeyInfo;
+                    MacroProfile.UserInputKeys[modifyKeyIndices[i]]     = modifiedKeyInfo;
                 }
 
                 KeyDisplayPanel.LabelHint.Content               = this.Resources["LangMacroKeyMessage4"].ToString();

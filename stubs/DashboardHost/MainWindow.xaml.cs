@@ -16,6 +16,7 @@ namespace DashboardHost
         {
             InitializeComponent();
             this.Load(new OverClock.MainControl());
+            this.Load(new LorreNo.MainControl());
             Closed += this.MainWindow_Closed;
         }
 

@@ -1,6 +1,7 @@
 // The services stand-in's start: it serves the modules' pipes on this machine until Enter is
 // pressed. See README.md, "Stand-ins".
 using System;
+using LorreNo.PipeClient;
 
 namespace Services
 {
@@ -9,7 +10,8 @@ namespace Services
         public static void Main()
         {
             new PipeServer(OverClockService.PipeName, new OverClockService().Handle).Start();
-            Console.WriteLine("Serving \\\\.\\pipe\\{0}. Press Enter to stop.", OverClockService.PipeName);
+            new PipeServer(MacroKeyPipeClient.PipeName, new KeyboardService().Handle).Start();
+            Console.WriteLine("Serving the pipes {0} and {1}. Press Enter to stop.", OverClockService.PipeName, MacroKeyPipeClient.PipeName);
             Console.ReadLine();
         }
     }

@@ -595,7 +595,7 @@ namespace LorreNo.SubControls
             {
                 MessageBox.Show("Some Error");
             }
-            if (e.mode == MacroKeyEditorMode.NEW)
+            if (e.mode == MacroKeyEditorMode.CREATE)
             {
                 // Each CreateSubKey call opens the existing subkey for writing or creates it.
                 RegKeyboardMacro.CreateSubKey(e.item.StrMacroName, true).SetValue("Data", e.item.Keys.SetBytesToEC10MsBase(), RegistryValueKind.Binary);
