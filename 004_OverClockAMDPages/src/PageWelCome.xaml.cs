@@ -1,5 +1,5 @@
-using GoogleAnalytics;
-using MainControl;
+using GoogleAnalyticsUtility;
+using OverClockAMD;
 using System.Windows;
 using System.Windows.Controls;
 

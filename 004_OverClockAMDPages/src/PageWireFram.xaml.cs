@@ -8,7 +8,7 @@ using System.Windows.Media;
 using System.Diagnostics;
 using System.Threading;
 using  PipeClient;
-using MainControl;
+using OverClockAMD;
 using System.ComponentModel;
 using System.Windows.Threading;
 using Microsoft.Win32;
@@ -22,7 +22,7 @@ namespace OverClockAMD.Pages
         #region Constant & Paramater
         private const string IniFile = "dashboard.ini";
         private const string OCAMD = "OVER_CLOCK_AMD";
-        private const string AMDOCREGPATH = "SOFTWARE\\IXVEVO\\OMEN Ally\\Over Clock AMD";
+        internal const string AMDOCREGPATH = "SOFTWARE\\IXVEVO\\OMEN Ally\\Over Clock AMD";
         private const string regAMDDef = "AMDDef";
         private const string regAMDSet = "AMDSet";
         private const string regSWDog = "SWDog";
@@ -299,6 +299,9 @@ namespace OverClockAMD.Pages
             thUpdateInfo = new Thread(new ThreadStart(GetCPUInfoFromSDK));
             thUpdateInfo.Priority = ThreadPriority.Lowest;
             thUpdateInfo.Start();
+            thSWDog = new Thread(new ThreadStart(SWWatchDog));
+            thSWDog.Priority = ThreadPriority.Lowest;
+            thSWDog.Start();
             #endregion                       
             return true;
         }

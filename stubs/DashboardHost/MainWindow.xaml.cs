@@ -17,6 +17,7 @@ namespace DashboardHost
             InitializeComponent();
             this.Load(new OverClock.MainControl());
             this.Load(new LorreNo.MainControl());
+            this.Load(new OverClockAMD.MainControl());
             Closed += this.MainWindow_Closed;
         }
 

@@ -2,6 +2,7 @@
 // pressed. See README.md, "Stand-ins".
 using System;
 using LorreNo.PipeClient;
+using OverClockAMD.PipeClientAMD;
 
 namespace Services
 {
@@ -11,7 +12,8 @@ namespace Services
         {
             new PipeServer(OverClockService.PipeName, new OverClockService().Handle).Start();
             new PipeServer(MacroKeyPipeClient.PipeName, new KeyboardService().Handle).Start();
-            Console.WriteLine("Serving the pipes {0} and {1}. Press Enter to stop.", OverClockService.PipeName, MacroKeyPipeClient.PipeName);
+            new PipeServer(OCAMDPipeClient.PipeName, new AmdService().Handle).Start();
+            Console.WriteLine("Serving the pipes {0}, {1} and {2}. Press Enter to stop.", OverClockService.PipeName, MacroKeyPipeClient.PipeName, OCAMDPipeClient.PipeName);
             Console.ReadLine();
         }
     }
