@@ -71,28 +71,51 @@ namespace Tests
         public void SendMacroKeyReachesTheKeyboardService()
         {
             string macroName = "tests-" + Guid.NewGuid().ToString("N");
+            string macroPath = @"SOFTWARE\ExampleVendor\GameCenter\KeyboardMacro\Macros\" + macroName;
+            string assignmentsPath = @"Software\ExampleVendor\GameCenter\KeyboardMacro\Profiles\Current Profile\Key Assignments";
             byte[] data = Recorded().SetBytesToEC10MsBase();
+            object userP6;
             // The values UcSingleMacroKey writes when a macro is saved and assigned to P6.
-            using (RegistryKey macro = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\ExampleVendor\GameCenter\KeyboardMacro\Macros\" + macroName))
-            using (RegistryKey assignments = Registry.CurrentUser.CreateSubKey(@"Software\ExampleVendor\GameCenter\KeyboardMacro\Profiles\Current Profile\Key Assignments"))
+            using (RegistryKey macro = Registry.CurrentUser.CreateSubKey(macroPath))
+            using (RegistryKey assignments = Registry.CurrentUser.CreateSubKey(assignmentsPath))
             {
+                userP6 = assignments.GetValue("P6");
                 macro.SetValue("Data", data, RegistryValueKind.Binary);
                 assignments.SetValue("P6", macroName, RegistryValueKind.String);
             }
 
-            KeyboardService service = new KeyboardService();
-            MacroKeyPipeClient client = new MacroKeyPipeClient(Replies.Serve(service.Handle));
-            client.Connect();
-            Assert.True(client.SendMacroKey(null));
-
-            Stopwatch waited = Stopwatch.StartNew();
-            while (!service.Playing.ContainsKey("P6") && waited.ElapsedMilliseconds < 10000)
+            try
             {
-                Thread.Sleep(20);
+                KeyboardService service = new KeyboardService();
+                MacroKeyPipeClient client = new MacroKeyPipeClient(Replies.Serve(service.Handle));
+                client.Connect();
+                Assert.True(client.SendMacroKey(null));
+
+                Stopwatch waited = Stopwatch.StartNew();
+                while (!service.Playing.ContainsKey("P6") && waited.ElapsedMilliseconds < 10000)
+                {
+                    Thread.Sleep(20);
+                }
+                Assert.Equal(macroName, service.Playing["P6"].Name);
+                Assert.Equal(data, service.Playing["P6"].Data);
+                client.Disconnect();
             }
-            Assert.Equal(macroName, service.Playing["P6"].Name);
-            Assert.Equal(data, service.Playing["P6"].Data);
-            client.Disconnect();
+            finally
+            {
+                // Puts the user's own P6 assignment back.
+                Registry.CurrentUser.DeleteSubKeyTree(macroPath, false);
+                using (RegistryKey assignments = Registry.CurrentUser.CreateSubKey(assignmentsPath))
+                {
+                    if (userP6 == null)
+                    {
+                        assignments.DeleteValue("P6", false);
+                    }
+                    else
+                    {
+                        assignments.SetValue("P6", userP6);
+                    }
+                }
+            }
         }
     }
 }

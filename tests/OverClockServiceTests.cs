@@ -47,7 +47,7 @@ namespace Tests
         [Fact]
         public void TuningProposalChangesTheNextControlReply()
         {
-            Assert.Equal(42f, this.ReadControl(CONTROL_ID.PROCESSOR_CORE_RATIO).ActiveValue);
+            Assert.Equal(43f, this.ReadControl(CONTROL_ID.PROCESSOR_CORE_RATIO).ActiveValue);
 
             CruiserTuningProposal proposal = new CruiserTuningProposal((uint)CONTROL_ID.PROCESSOR_CORE_RATIO, 45f, false);
             Assert.True(this.client.Tuning(proposal));
@@ -57,7 +57,7 @@ namespace Tests
 
             CruiserClientTuningControl control = this.ReadControl(CONTROL_ID.PROCESSOR_CORE_RATIO);
             Assert.Equal(45f, control.ActiveValue);
-            Assert.Equal(42f, control.DefaultValue);
+            Assert.Equal(43f, control.DefaultValue);
             Assert.Equal(8f, control.MinPossibleValue);
             Assert.Equal(50f, control.MaxPossibleValue);
         }

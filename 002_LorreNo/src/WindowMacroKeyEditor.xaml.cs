@@ -450,6 +450,7 @@ namespace LorreNo
                 Cancel(this);
             }
             KeyDisplayPanel.ContentChanged -= KeyDisplayPanel_ContentChanged;
+            Close();
         }
 
         public event ButtonCancelClicked Cancel;

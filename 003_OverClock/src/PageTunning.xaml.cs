@@ -495,6 +495,13 @@ namespace OverClock
         private void Slider_ActiveCoresValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             Slider slider = (Slider)sender;
+            // While Minimum, Maximum and Value bind in turn, WPF coerces Value into the range.
+            // That is not a change of the row, so it must not overwrite DisplayValue.
+            if (DependencyPropertyHelper.GetValueSource(slider, Slider.ValueProperty).IsCoerced)
+            {
+                return;
+            }
+
             // Tag carries the row's AlternationIndex. With AlternationCount at 10 in the XAML,
             // this equals the row's position in CpuCores for up to ten rows.
             int indexCurrentChanged = Convert.ToInt16(slider.Tag);

@@ -32,7 +32,7 @@ namespace Services
 
         public OverClockService()
         {
-            this.Add(CONTROL_ID.PROCESSOR_CORE_RATIO, 42, 8, 50);
+            this.Add(CONTROL_ID.PROCESSOR_CORE_RATIO, 43, 8, 50);
             this.Add(CONTROL_ID.PROCESSOR_VOLTAGE_OVERRIDE_TARGET, 0, 0, 1.52f);
             this.Add(CONTROL_ID.PROCESSOR_CACHE_RATIO, 38, 8, 45);
             CONTROL_ID[] perCore = { CONTROL_ID.CORE_RATIO_01, CONTROL_ID.CORE_RATIO_02, CONTROL_ID.CORE_RATIO_03, CONTROL_ID.CORE_RATIO_04 };
