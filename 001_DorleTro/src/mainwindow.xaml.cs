@@ -109,7 +109,15 @@ namespace DorleTro
                 if (hProcess.ProcessName == "OMEN Command Center")
                 {
                     Logger(string.Format("{0} Found Dashboard process. RUn hProcess.Kill()", MethodBase.GetCurrentMethod().Name));
-                    hProcess.Kill();
+                    try
+                    {
+                        hProcess.Kill();
+                    }
+                    catch (Exception ex)
+                    {
+                        // The process may have ended already, or may not be ours to end.
+                        Logger(string.Format("{0}:Kill exception:{1}", MethodBase.GetCurrentMethod().Name, ex.Message));
+                    }
                 }
             }
 
@@ -211,7 +219,7 @@ namespace DorleTro
                         Logger(string.Format("{0}:updatesList[i].PackageTitle.Trim():{1}:iCompVal:{2}",
                                 MethodBase.GetCurrentMethod().Name, updatesList[i].PackageTitle.Trim(), iCompVal));
 
-                        if (iCompVal <= 0)//Found OMEN Command Center
+                        if (iCompVal == 0)//Found OMEN Command Center
                         {
                             Logger(string.Format("Found OMEN Command Center"));
                             iCntOMENPackage = iCntOMENPackage + 1;
@@ -231,7 +239,7 @@ namespace DorleTro
                         Logger(string.Format("{0}:updatesList[i].PackageTitle.Trim():{1}:iCompVal:{2}",
                                MethodBase.GetCurrentMethod().Name, updatesList[i].PackageTitle.Trim(), iCompVal));
 
-                        if (iCompVal <= 0)//Found OMEN Command Center
+                        if (iCompVal == 0)//Found OMEN Command Center
                         {
                             UpdateListUpdateIds[j] = updatesList[i].UpdateId;
 
@@ -269,8 +277,7 @@ namespace DorleTro
                             if (retApply == false)
                             {
                                 // 110 lies outside the 0 to 100 percent range and is the only
-                                // value ProgressChanged acts on. It marks a false return from
-                                // ApplyUpdates.
+                                // value ProgressChanged acts on. It marks a failed ApplyUpdates.
                                 worker.ReportProgress(110);
                             }
                             
@@ -279,6 +286,8 @@ namespace DorleTro
                         catch (Exception ex)
                         {
                             Logger(string.Format("{0}:updaetsAPI.ApplyUpdates(UpdateListUpdateIds) - exception {1}", MethodBase.GetCurrentMethod().Name, ex.Message));
+                            // A throw fails the install as a false return does.
+                            worker.ReportProgress(110);
                         }
 
                         worker.ReportProgress(55);
@@ -362,6 +371,7 @@ namespace DorleTro
                         //============================================================
 
                         submenu.SetValue("HPSAAnalysisState", 0);
+                        submenu.Close();
                         //============================================================
 
                     }
@@ -376,6 +386,13 @@ namespace DorleTro
             {
                 Logger(string.Format("{0}:Exception:{1}", MethodBase.GetCurrentMethod().Name, ex.Message));
 
+                // The agent failed, so RunWorkerCompleted shows the error view, and no analysis is
+                // waited on any longer.
+                ErrorFlag = true;
+                using (RegistryKey submenu = Registry.CurrentUser.CreateSubKey("SOFTWARE\\HP\\OMEN Ally\\Settings\\Updates"))
+                {
+                    submenu.SetValue("HPSAAnalysisState", 0);
+                }
             }
 
             Logger(string.Format("{0}: end", MethodBase.GetCurrentMethod().Name));
@@ -406,6 +423,7 @@ namespace DorleTro
             ErrorFlag = true;
             RegistryKey submenu = Registry.CurrentUser.CreateSubKey("SOFTWARE\\HP\\OMEN Ally\\Settings\\Updates");
             submenu.SetValue("LastHPSAAnalysisResultFail", 1);
+            submenu.Close();
             // The extra 48 pixels (128 to 176) make room for the Cancel and Try again buttons. The
             // height must change before Top is recomputed, or the window would hang below the work
             // area.
@@ -425,13 +443,22 @@ namespace DorleTro
         {
             Logger(string.Format("{0}: start", MethodBase.GetCurrentMethod().Name));
             
-            Logger(string.Format("{0} updatesAPI", MethodBase.GetCurrentMethod().Name));
-            // A fresh query after the worker ends. Its matches are added to the same counters that
-            // pick the analytics event below.
-            HP.SupportAssistant.AppUpdates updatesAPI = new HP.SupportAssistant.AppUpdates();
-            Logger(string.Format("{0} updatesAPI", MethodBase.GetCurrentMethod().Name));
+            List<HP.SupportAssistant.HPSAUpdate> updatesListforComplete = new List<HP.SupportAssistant.HPSAUpdate>();
+            try
+            {
+                Logger(string.Format("{0} updatesAPI", MethodBase.GetCurrentMethod().Name));
+                // A fresh query after the worker ends. Its matches are added to the same counters
+                // that pick the analytics event below.
+                HP.SupportAssistant.AppUpdates updatesAPI = new HP.SupportAssistant.AppUpdates();
+                Logger(string.Format("{0} updatesAPI", MethodBase.GetCurrentMethod().Name));
 
-            List<HP.SupportAssistant.HPSAUpdate> updatesListforComplete = updatesAPI.GetUpdatesList(null, null);
+                updatesListforComplete = updatesAPI.GetUpdatesList(null, null);
+            }
+            catch (Exception ex)
+            {
+                // Without the agent's list the counters keep what the worker counted.
+                Logger(string.Format("{0}:Exception:{1}", MethodBase.GetCurrentMethod().Name, ex.Message));
+            }
 
             for (int i = 0; i < updatesListforComplete.Count; i++)
             {
@@ -440,7 +467,7 @@ namespace DorleTro
                 Logger(string.Format("{0}:updatesListforComplete[i].PackageTitle.Trim():{1}:iCompVal:{2}",
                         MethodBase.GetCurrentMethod().Name, updatesListforComplete[i].PackageTitle.Trim(), iCompVal));
 
-                if (iCompVal <= 0)//Found OMEN Command Center
+                if (iCompVal == 0)//Found OMEN Command Center
                 {
                     if (updatesListforComplete[i].Importance == 0)
                         iCriticalUpdateNumber++;
@@ -466,11 +493,13 @@ namespace DorleTro
             submenu.SetValue("Important", 0);
             submenu.SetValue("Optional", 0);
             submenu.SetValue("Recommended", 0);
+            submenu.Close();
 
             if (ErrorFlag == false)
             {
                 RegistryKey updatesubmenu = Registry.CurrentUser.CreateSubKey("SOFTWARE\\HP\\OMEN Ally\\Settings\\Updates");
                 updatesubmenu.SetValue("LastHPSAAnalysisResultFail", 0);
+                updatesubmenu.Close();
 
                 // Critical takes precedence over recommended. With only optional updates, no
                 // relaunch event is sent. The value 1 marks a relaunch after success, against -1
@@ -558,6 +587,7 @@ namespace DorleTro
             // The failure stays recorded, because the update was given up. The dashboard is
             // launched regardless.
             submenu.SetValue("LastHPSAAnalysisResultFail", 1);
+            submenu.Close();
 
             LaunchDashboardAndCloseUpdater();
         }
