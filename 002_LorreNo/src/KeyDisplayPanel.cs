@@ -375,11 +375,14 @@ namespace LorreNo
 
             }
             var newValue = (ObservableCollection<KeyInfo>)e.NewValue;
-            newValue.CollectionChanged += KeyDisplayPanel_CollectionChanged;
+            if (newValue != null)
+            {
+                newValue.CollectionChanged += KeyDisplayPanel_CollectionChanged;
+            }
             // Rebuilds the display from scratch in collection order, keeping each item's position
-            // equal to its collection index.
+            // equal to its collection index. No collection leaves the display empty.
             itemsControlKeys.Items.Clear();
-            foreach (KeyInfo key in newValue)
+            foreach (KeyInfo key in newValue ?? new ObservableCollection<KeyInfo>())
             {
                 DisplayItem(key);
             }
@@ -400,8 +403,12 @@ namespace LorreNo
             else if (e.Action == NotifyCollectionChangedAction.Remove)
             {
                 // Removal uses the collection index directly, relying on display and collection
-                // positions matching.
+                // positions matching. The items after it move down one, so their Tags follow.
                 itemsControlKeys.Items.RemoveAt(e.OldStartingIndex);
+                for (int i = e.OldStartingIndex; i < itemsControlKeys.Items.Count; i++)
+                {
+                    ((FrameworkElement)itemsControlKeys.Items[i]).Tag = i;
+                }
             }
             else if (e.Action == NotifyCollectionChangedAction.Reset)
             {

@@ -184,7 +184,13 @@ namespace LorreNo
                 isModifyKey                                     = true;
                 modifyKeyIndices                                = e.ItemIndices;
 
-                // The earlier listener is disposed first so that only one hook delivers keys.
+                // The earlier listener is disposed first so that only one hook delivers keys. A
+                // recording it ends is paused, so Resume starts it again.
+                if (this.recordStatus == RecordButtonStatus.Stop)
+                {
+                    this.recordStatus           = RecordButtonStatus.Resume;
+                    ButtonRecord.SetValue(ButtonAttachedProperties.StatusProperty, this.recordStatus);
+                }
                 if (keyboardListener != null)
                 {
                     keyboardListener.Dispose();
@@ -196,12 +202,13 @@ namespace LorreNo
                 return;
             }
 
-            // Deletion works on copies of both lists and applies the same indices to each, so Keys
-            // and UserInputKeys must be index-aligned.
+            // Deletion works on copies of both lists and applies the same indices to each, so they
+            // must be index-aligned. With No delay, Keys lacks the delays, so the first copy is
+            // taken from UserInputKeys and its delays are stripped again at the end.
             if (e.Action == ContentChangedEventActions.DeleteKey) {
                 List<KeyInfo>[] macroKeyUndoableComponents = new List<KeyInfo>[2];
                 macroKeyUndoableComponents[0]
-                                                =  new List<KeyInfo>( MacroProfile.Keys.Clone() as KeyCollection);
+                                                =  new List<KeyInfo>((RadioButtonNoDelay.IsChecked == true ? MacroProfile.UserInputKeys : MacroProfile.Keys).Clone() as KeyCollection);
                 macroKeyUndoableComponents[1]
                                                 = new List<KeyInfo>(MacroProfile.UserInputKeys.Clone() as KeyCollection);
 
@@ -209,26 +216,27 @@ namespace LorreNo
                 // remove the intended entries.
                 for (int i = 0; i < e.ItemIndices.Count; i++)
                 {
-                    macroKeyUndoableComponents[0].RemoveAt(e.ItemIndices[i]);
-                    macroKeyUndoableComponents[1].RemoveAt(e.ItemIndices[i]);
+                    macroKeyUndoableComponents[0].RemoveAt(this.UserInputIndex(e.ItemIndices[i]));
+                    macroKeyUndoableComponents[1].RemoveAt(this.UserInputIndex(e.ItemIndices[i]));
                 }
 
                 List<int>                           removedIndices;
                 removedIndices                      = new List<int>();
-                // Removing a key can leave two delays side by side; they are merged into the
-                // first. Example: [A down, 50, 30, B down] becomes [A down, 80, B down].
+                // Removing keys can leave delays side by side; each is added into the next, so
+                // the last of a run holds their sum. Example: [A down, 50, 30, B down] becomes
+                // [A down, 80, B down].
                 for (var idx = 0; idx < macroKeyUndoableComponents[0].Count - 1; idx++)
                 {
                     if (macroKeyUndoableComponents[0][idx].Type == KeyInfoType.DelayTime
                         && macroKeyUndoableComponents[0][idx + 1].Type == KeyInfoType.DelayTime)
                     {
-                        macroKeyUndoableComponents[0][idx].DelayTime
-                            += macroKeyUndoableComponents[0][idx + 1].DelayTime;
-                        macroKeyUndoableComponents[1][idx].DelayTime
-                            += macroKeyUndoableComponents[1][idx + 1].DelayTime;
+                        macroKeyUndoableComponents[0][idx + 1].DelayTime
+                            += macroKeyUndoableComponents[0][idx].DelayTime;
+                        macroKeyUndoableComponents[1][idx + 1].DelayTime
+                            += macroKeyUndoableComponents[1][idx].DelayTime;
                         // Inserting at the front keeps removedIndices in descending order, so
                         // removing them does not shift the positions still to be removed.
-                        removedIndices.Insert(0, idx + 1);
+                        removedIndices.Insert(0, idx);
                     }
                 }
 
@@ -250,11 +258,36 @@ namespace LorreNo
                     macroKeyUndoableComponents[1].RemoveAt(0);
                 }
 
+                if (RadioButtonNoDelay.IsChecked == true)
+                {
+                    macroKeyUndoableComponents[0].RemoveAll(x => x.Type == KeyInfoType.DelayTime);
+                }
                 // New collections are assigned so that the Keys setter raises PropertyChanged and
                 // the panel rebinds.
                 MacroProfile.Keys               = new KeyCollection(macroKeyUndoableComponents[0]);
                 MacroProfile.UserInputKeys      = new KeyCollection(macroKeyUndoableComponents[1]);
             }
+        }
+
+        /// <summary>
+        /// The UserInputKeys index of the entry at keysIndex in Keys. With No delay, Keys holds
+        /// the keys of UserInputKeys without its delays; otherwise the two are index-aligned.
+        /// </summary>
+        private int UserInputIndex(int keysIndex)
+        {
+            if (RadioButtonNoDelay.IsChecked != true)
+            {
+                return keysIndex;
+            }
+            int index = -1;
+            for (int keys = 0; keys <= keysIndex; keys++)
+            {
+                do
+                {
+                    index++;
+                } while (MacroProfile.UserInputKeys[index].Type == KeyInfoType.DelayTime);
+            }
+            return index;
         }
 
         /// <summary>
@@ -376,6 +409,7 @@ namespace LorreNo
             System.Drawing.Graphics graphics = System.Drawing.Graphics.FromHwnd(IntPtr.Zero);
 
             wpfDPI                          = 96.0 * window.CompositionTarget.TransformFromDevice.M11;
+            graphics.Dispose();
                                                                                                
             currentDPI                      = dpi;
 
@@ -511,6 +545,7 @@ namespace LorreNo
                                 keyboardListener.Dispose();
                                 keyboardListener            = null;
                             }
+                            KeyDisplayPanel.ContentChanged  -= KeyDisplayPanel_ContentChanged;
                             Close();
                         }
                         else
@@ -544,6 +579,7 @@ namespace LorreNo
                             {
                                 this.Saved(this, e1, true);
                             }
+                            KeyDisplayPanel.ContentChanged  -= KeyDisplayPanel_ContentChanged;
                             Close();
 
                         }
@@ -554,7 +590,6 @@ namespace LorreNo
                     }
 
                 }
-                KeyDisplayPanel.ContentChanged                  -= KeyDisplayPanel_ContentChanged;
             }
         }
 
@@ -580,10 +615,12 @@ namespace LorreNo
                 }
                 else if (RadioButtonFixedDelay.IsChecked == true)
                 {
+                    // A cleared delay box leaves the last fixed delay in force.
+                    int fixedDelay;
                     KeyInfo delayKeyInfo = new KeyInfo()
                                                {
                                                    Type     = KeyInfoType.DelayTime,
-                                                   DelayTime= Convert.ToInt32(TextBoxDelayTime.Text)
+                                                   DelayTime= int.TryParse(TextBoxDelayTime.Text, out fixedDelay) ? fixedDelay : this.MacroProfile.FixedDelay
                                                };
                     this.MacroProfile.Keys.Add(delayKeyInfo);
                     this.MacroProfile.UserInputKeys.Add(delayKeyInfo);
@@ -624,7 +661,7 @@ namespace LorreNo
         {
             // Replace mode handles a single key press. The hook is disposed, and each selected
             // entry keeps its KeyDown/KeyUp type but takes the new key. The same instance is
-            // placed in both lists at that index.
+            // placed in both lists, at that entry's index in each.
             if (this.isModifyKey == true)
             {
                 isModifyKey = false;
@@ -644,7 +681,7 @@ namespace LorreNo
                                                       Type          = MacroProfile.Keys[modifyKeyIndices[i]].Type
                                                   };
                     MacroProfile.Keys[modifyKeyIndices[i]]        = modifiedKeyInfo;
-                    MacroProfile.UserInputKeys[modifyKeyIndices[i]]     = modifiedKeyInfo;
+                    MacroProfile.UserInputKeys[this.UserInputIndex(modifyKeyIndices[i])]     = modifiedKeyInfo;
                 }
 
                 KeyDisplayPanel.LabelHint.Content               = this.Resources["LangMacroKeyMessage4"].ToString();
@@ -674,10 +711,12 @@ namespace LorreNo
                 }
                 else if (RadioButtonFixedDelay.IsChecked == true)
                 {
+                    // A cleared delay box leaves the last fixed delay in force.
+                    int fixedDelay;
                     KeyInfo delayKeyInfo = new KeyInfo()
                                                {
                                                    Type         = KeyInfoType.DelayTime,
-                                                   DelayTime    = Convert.ToInt32(TextBoxDelayTime.Text)
+                                                   DelayTime    = int.TryParse(TextBoxDelayTime.Text, out fixedDelay) ? fixedDelay : this.MacroProfile.FixedDelay
                                                };
 
                     this.MacroProfile.Keys.Add(delayKeyInfo);

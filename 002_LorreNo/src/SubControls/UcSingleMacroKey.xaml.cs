@@ -806,7 +806,8 @@ namespace LorreNo.SubControls
             int iCount = (p1Item.Count - 1);
             if (rdoPKey.IsChecked == true)
             {
-                cur = RegKeyboardMacroProfile.GetValue(sPkey).ToString();
+                // P1..P6 are not seeded, so a key never assigned has no value yet.
+                cur = RegKeyboardMacroProfile.GetValue(sPkey, "").ToString();
             }
             else if (rdoFNPkey.IsChecked == true)
             {
