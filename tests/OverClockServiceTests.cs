@@ -13,12 +13,13 @@ namespace Tests
     /// </summary>
     public class OverClockServiceTests
     {
+        private readonly OverClockService service = new OverClockService();
         private readonly OCPipeClient client;
         private readonly Replies replies;
 
         public OverClockServiceTests()
         {
-            this.client = new OCPipeClient(Replies.Serve(new OverClockService().Handle));
+            this.client = new OCPipeClient(Replies.Serve(this.service.Handle));
             this.replies = new Replies(this.client);
             this.client.Connect();
         }
@@ -71,6 +72,20 @@ namespace Tests
             XtuBenchmarkData data = (XtuBenchmarkData)Utility.RawDeserialize(rc.Data, 0, typeof(XtuBenchmarkData));
             Assert.True(data.BenchmarkScore > 0);
             Assert.Equal((int)BenchMarkStatus.BenchmarkSuccess, data.Status);
+        }
+
+        [Fact]
+        public void StopBenchmarkTellsAUserCancelFromAnotherStop()
+        {
+            foreach (bool userCancel in new[] { true, false })
+            {
+                Assert.True(this.client.StartBenchmark());
+                Assert.True(this.client.StopBenchmark(userCancel));
+                // The service answers requests in order, so this reply follows the stop's handling.
+                Assert.True(this.client.GetXtuServiceStatus());
+                this.replies.Next((int)OverClockCommandID.COMMAND_XTU_SERVICE_STATUS_REPORT);
+                Assert.Equal(userCancel, this.service.StoppedByUser);
+            }
         }
 
         /// <summary>

@@ -65,6 +65,9 @@ namespace OverClock
             command.commandId = (UInt16)OverClockCommandID.COMMAND_STOP_BENCHMARK;
             command.Data = new byte[256];
 
+            // One byte at offset 0 tells a user's cancel from any other stop.
+            BitConverter.GetBytes(userCancel).CopyTo(command.Data, 0);
+
             return protocol != null && protocol.Write(command);
         }
 

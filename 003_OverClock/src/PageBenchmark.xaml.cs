@@ -263,7 +263,7 @@ namespace OverClock
                 ReadResultFromRegistry();
                 TimeSpan ts = DateTime.Now - dtLaunchTime;
                 GAUtil.SetCustomDimension(19, "Overclocking_Intel");
-                GAUtil.SendTiming(ts, "Timing", "CanceledBenchmark", ts.Milliseconds.ToString());
+                GAUtil.SendTiming(ts, "Timing", "CanceledBenchmark", ((long)ts.TotalMilliseconds).ToString());
             }
             // Keeps the button's start style in step with the flag; the result handler does the
             // same when a run completes.
@@ -292,7 +292,7 @@ namespace OverClock
                 layoutMode.LayoutEnableTunningPage();
                 TimeSpan ts = DateTime.Now - dtLaunchTime;
                 GAUtil.SetCustomDimension(19, "Overclocking_Intel");
-                GAUtil.SendTiming(ts, "Timing", "CompletedBenchmark", ts.Milliseconds.ToString());
+                GAUtil.SendTiming(ts, "Timing", "CompletedBenchmark", ((long)ts.TotalMilliseconds).ToString());
 
                 // prevenet invoking multiple signals
                 if (preventBenchmarkMultipleEvent == false)

@@ -8,6 +8,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Diagnostics;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Threading;
 
 namespace OverClock
@@ -308,23 +309,25 @@ namespace OverClock
         /// </summary>
         public object GetCPUCounter()
         {
-            PerformanceCounter cpuCounter = new PerformanceCounter
+            using (PerformanceCounter cpuCounter = new PerformanceCounter
             {
                 CategoryName = "Processor",
                 CounterName = "% Processor Time",
                 InstanceName = "_Total"
-            };
-
-            cpuCounter.NextValue();
-            Thread.Sleep(1000);
-            return cpuCounter.NextValue();
+            })
+            {
+                cpuCounter.NextValue();
+                Thread.Sleep(1000);
+                return cpuCounter.NextValue();
+            }
         }
 
-        private void DispatcherTimer_Tick(object sender, EventArgs e)
+        private async void DispatcherTimer_Tick(object sender, EventArgs e)
         {
-            // Convert.ToInt32 rounds half to even, so 12.5 becomes 12 and 13.5 becomes 14.
+            // Convert.ToInt32 rounds half to even, so 12.5 becomes 12 and 13.5 becomes 14. The
+            // counter's one-second read runs off the UI thread.
             CpuUtilization
-                = Convert.ToInt32(GetCPUCounter()).ToString();
+                = Convert.ToInt32(await Task.Run(() => GetCPUCounter())).ToString();
             // The replies arrive later through PipeClient_DataReceived, not as return values.
             pipeClient.GetMonitoringValue((ulong)MONITOR_ID.CurrentProcessorFrequency);
             pipeClient.GetMonitoringValue((ulong)MONITOR_ID.MaxProcessorFrequency);

@@ -130,11 +130,12 @@ namespace OverClock
         public bool isPlatformSupported()
         {
             bool isSupported = false;
-            using (RegistryKey k = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\IXVEVO\OMEN Ally").CreateSubKey(@"Over Clock"))
+            using (RegistryKey ally = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\IXVEVO\OMEN Ally"))
+            using (RegistryKey k = ally.CreateSubKey(@"Over Clock"))
             { 
-                // Only a value of 1 marks the platform as supported; any other number leaves it
-                // unsupported.
-                if((int)k.GetValue("Supported") == 1)
+                // Only a value of 1 marks the platform as supported; any other number, or none,
+                // leaves it unsupported.
+                if((int)k.GetValue("Supported", 0) == 1)
                 {
                     isSupported = true;
                 }
@@ -149,15 +150,18 @@ namespace OverClock
             if (isSupported)
             {
                 // The pipe is opened on a worker thread, so this call can give up after the
-                // timeout instead of waiting on the connection.
+                // timeout instead of waiting on the connection. The worker keeps its own reference,
+                // since a check that gives up clears the field while the worker may still use it.
                 Thread thread = new Thread(() =>
                 {
-                    pipeClient = new OCPipeClient(@"\\.\pipe\HPCruiserPipeOC");
-                    pipeClient.DataReceived += PipeClient_DataReceived;
-                    pipeClient.Connect();
-                    pipeClient.GetXtuServiceStatus();
+                    OCPipeClient client = pipeClient = new OCPipeClient(@"\\.\pipe\HPCruiserPipeOC");
+                    client.DataReceived += PipeClient_DataReceived;
+                    client.Connect();
+                    client.GetXtuServiceStatus();
                 });
 
+                // A report that came after an earlier check gave up must not count for this one.
+                xtuStatusEvent.Reset();
                 thread.Start();
 
                 //Arbitrarily set a maximum timeout of 10 seconds to wait
@@ -165,8 +169,11 @@ namespace OverClock
                 {
                     isSupported = false;
                 }
-                //also check to see if watchdog has failed
-                pipeClient.GetWatchdogFailed();
+                else
+                {
+                    //also check to see if watchdog has failed
+                    pipeClient.GetWatchdogFailed();
+                }
             }
             //clean up pipe client
             if (pipeClient != null)

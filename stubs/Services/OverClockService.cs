@@ -30,6 +30,11 @@ namespace Services
         private int benchmarkRun;
         private bool benchmarkRunning;
 
+        /// <summary>
+        /// Whether the last StopBenchmark was a user's cancel.
+        /// </summary>
+        public bool StoppedByUser { get; private set; }
+
         public OverClockService()
         {
             this.Add(CONTROL_ID.PROCESSOR_CORE_RATIO, 43, 8, 50);
@@ -82,7 +87,9 @@ namespace Services
                     {
                         this.benchmarkRun++;
                         this.benchmarkRunning = false;
+                        this.StoppedByUser = BitConverter.ToBoolean(request.Data, 0);
                     }
+                    Console.WriteLine(this.StoppedByUser ? "Benchmark cancelled by the user" : "Benchmark stopped");
                     break;
             }
         }
