@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Diagnostics;
+using System.Globalization;
 using System.Threading;
 using  PipeClient;
 using OverClockAMD;
@@ -102,38 +103,38 @@ namespace OverClockAMD.Pages
                         // splitting keeps the padding out of the last field.
                         str = Encoding.ASCII.GetString(rc.Data).Replace("\0", string.Empty);
                         sArray = str.Split(',');
-                        uiSlHorzCPU.SetSliderValue(double.Parse(sArray[0]), true);
+                        uiSlHorzCPU.SetSliderValue(double.Parse(sArray[0], CultureInfo.InvariantCulture), true);
                         break;
                     case OverClockCommandID.COMMAND_GetVoltage:
                         str = Encoding.ASCII.GetString(rc.Data).Replace("\0", string.Empty);
                         sArray = str.Split(',');
-                        uiSlHorzVolt.SetSliderValue(double.Parse(sArray[0]), true);
+                        uiSlHorzVolt.SetSliderValue(double.Parse(sArray[0], CultureInfo.InvariantCulture), true);
                         break;
                     case OverClockCommandID.COMMAND_GetFrequency:
                         str = Encoding.ASCII.GetString(rc.Data).Replace("\0", string.Empty);
                         sArray = str.Split(',');
                         // Also overwrites tmpVal.frequency, which is written into saved strings.
                         // Floor drops the fraction, so 4200.7 shows as 4200.
-                        tmpVal.frequency = Math.Floor(double.Parse(sArray[0]));
+                        tmpVal.frequency = Math.Floor(double.Parse(sArray[0], CultureInfo.InvariantCulture));
                         lbMaxVol.Content = tmpVal.frequency.ToString();
                         break;
                     case OverClockCommandID.COMMAND_GetEffectiveFrequency:
                         str = Encoding.ASCII.GetString(rc.Data).Replace("\0", string.Empty);
                         sArray = str.Split(',');
                         // Divides by 1000 with two decimals, so 3600 shows as "3.60".
-                        lbCurrVol.Content = (double.Parse(sArray[0]) / 1000).ToString("0.00");
+                        lbCurrVol.Content = (double.Parse(sArray[0], CultureInfo.InvariantCulture) / 1000).ToString("0.00");
                         break;
                     case OverClockCommandID.COMMAND_GetTemperature:
                         str = Encoding.ASCII.GetString(rc.Data).Replace("\0", string.Empty);
                         sArray = str.Split(',');
-                        lbTmpVol.Content = double.Parse(sArray[0]).ToString("0.00");
+                        lbTmpVol.Content = double.Parse(sArray[0], CultureInfo.InvariantCulture).ToString("0.00");
                         break;
                     case OverClockCommandID.COMMAND_GetCurrent:
                         str = Encoding.ASCII.GetString(rc.Data).Replace("\0", string.Empty);
                         sArray = str.Split(',');
                         tmpVal.multiplier = int.Parse(sArray[0]);
-                        tmpVal.voltage = double.Parse(sArray[1]);
-                        tmpVal.frequency = double.Parse(sArray[2]);
+                        tmpVal.voltage = double.Parse(sArray[1], CultureInfo.InvariantCulture);
+                        tmpVal.frequency = double.Parse(sArray[2], CultureInfo.InvariantCulture);
                         uiSlHorzCPU.SetSliderValue(tmpVal.multiplier, false);
                         uiSlHorzVolt.SetSliderValue(tmpVal.voltage, false);
                         break;
@@ -204,14 +205,17 @@ namespace OverClockAMD.Pages
                             }
                             else
                             {
-                                sArray = str.Split(',');
+                                // The values last applied come back; with none stored, the
+                                // reported default stands.
+                                obSetRegValue = key.GetValue(regAMDSet);
+                                sArray = (obSetRegValue != null ? obSetRegValue as string : str).Split(',');
                             }
                             // Stored strings read as multiplier, voltage, frequency. For example,
                             // "35,1.25,3500," splits into four fields with the last one empty, and
                             // only the first three are read.
                             tmpVal.multiplier = int.Parse(sArray[0]);
-                            tmpVal.voltage = double.Parse(sArray[1]);
-                            tmpVal.frequency = double.Parse(sArray[2]);
+                            tmpVal.voltage = double.Parse(sArray[1], CultureInfo.InvariantCulture);
+                            tmpVal.frequency = double.Parse(sArray[2], CultureInfo.InvariantCulture);
                             uiSlHorzCPU.SetSliderValue(tmpVal.multiplier, false);
                             uiSlHorzVolt.SetSliderValue(tmpVal.voltage, false);
                             if (obSetRegValue != null || Convert.ToBoolean(obRef))
@@ -409,8 +413,8 @@ namespace OverClockAMD.Pages
                 {
                     sArray = (obSetRegValue as string).Split(',');
                     tmpVal.multiplier = int.Parse(sArray[0]);
-                    tmpVal.voltage = double.Parse(sArray[1]);
-                    tmpVal.frequency = double.Parse(sArray[2]);
+                    tmpVal.voltage = double.Parse(sArray[1], CultureInfo.InvariantCulture);
+                    tmpVal.frequency = double.Parse(sArray[2], CultureInfo.InvariantCulture);
                     // Loading a slot also updates tmpVal, so Discard returns to the loaded
                     // profile.
                     uiSlHorzCPU.SetSliderValue(tmpVal.multiplier, true);
@@ -421,6 +425,7 @@ namespace OverClockAMD.Pages
             {
                 if (pipe !=null) pipe.GetCurrent();
             }
+            if (key != null) key.Close();
         }
 
         private void btn_Click(object sender, RoutedEventArgs e)
@@ -447,14 +452,14 @@ namespace OverClockAMD.Pages
                         {
                             obRegKey = key.GetValue(regAMDDef);
                             if (obRegKey != null) { sArray = (obRegKey as string).Split(','); }
-                            multipler = double.Parse(sArray[0]);
-                            voltage = double.Parse(sArray[1]);
+                            multipler = double.Parse(sArray[0], CultureInfo.InvariantCulture);
+                            voltage = double.Parse(sArray[1], CultureInfo.InvariantCulture);
                             tmpVal.multiplier = (int)multipler;
                             tmpVal.voltage = voltage;
                             // Saved format is "multiplier,voltage,frequency," with a trailing
                             // comma, e.g. "35,1.25,3500,". Frequency is whatever was last stored
                             // in tmpVal.
-                            str = string.Format("{0},{1},{2},", tmpVal.multiplier, tmpVal.voltage, tmpVal.frequency);
+                            str = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},", tmpVal.multiplier, tmpVal.voltage, tmpVal.frequency);
                             key.SetValue(regAMDSet, str, RegistryValueKind.String);
                             // Defaults are not guarded: the flag is cleared before the values are
                             // sent.
@@ -490,7 +495,7 @@ namespace OverClockAMD.Pages
                         key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(AMDOCREGPATH, true);
                         if (key != null)
                         {
-                            str = string.Format("{0},{1},{2},", tmpVal.multiplier, tmpVal.voltage, tmpVal.frequency);
+                            str = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},", tmpVal.multiplier, tmpVal.voltage, tmpVal.frequency);
                             key.SetValue(regAMDSet, str, RegistryValueKind.String);
                             
                         }
@@ -510,7 +515,7 @@ namespace OverClockAMD.Pages
                             key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(AMDOCREGPATH, true);
                             if (key != null)
                             {
-                                str = string.Format("{0},{1},{2},", tmpVal.multiplier, tmpVal.voltage, tmpVal.frequency);
+                                str = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},", tmpVal.multiplier, tmpVal.voltage, tmpVal.frequency);
                                 switch (prof.Name)
                                 {
                                     case "prof1":
@@ -557,7 +562,7 @@ namespace OverClockAMD.Pages
                                     // Reset only moves the sliders. The slot keeps its old string
                                     // until Save is pressed.
                                     uiSlHorzCPU.SetSliderValue(int.Parse(sArray[0]), changedByCode: true);
-                                    uiSlHorzVolt.SetSliderValue(double.Parse(sArray[1]), changedByCode: true);
+                                    uiSlHorzVolt.SetSliderValue(double.Parse(sArray[1], CultureInfo.InvariantCulture), changedByCode: true);
 
                                     str = "Profile reset success.";
                                 }
