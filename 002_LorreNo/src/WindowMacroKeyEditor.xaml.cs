@@ -216,8 +216,9 @@ namespace LorreNo
                 // remove the intended entries.
                 for (int i = 0; i < e.ItemIndices.Count; i++)
                 {
-                    macroKeyUndoableComponents[0].RemoveAt(this.UserInputIndex(e.ItemIndices[i]));
-                    macroKeyUndoableComponents[1].RemoveAt(this.UserInputIndex(e.ItemIndices[i]));
+                    int index = this.UserInputIndex(e.ItemIndices[i]);
+                    macroKeyUndoableComponents[0].RemoveAt(index);
+                    macroKeyUndoableComponents[1].RemoveAt(index);
                 }
 
                 List<int>                           removedIndices;
