@@ -18,7 +18,7 @@ using System.Security.Principal;
 namespace OverClock
 {
     /// <summary>
-    /// Interaction logic for UserControl1.xaml
+    /// Interaction logic for MainControl.xaml
     /// </summary>
     public partial class MainControl : UserControl, IDashboardInterface
     {
