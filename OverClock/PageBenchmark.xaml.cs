@@ -278,14 +278,14 @@ namespace OverClock
         void PipeClient_DataReceived(object sender, PipeClient.PipeData rc)
         {
             // Set Benchmark Progress
-            if (rc.commandId == 0xB3)
+            if (rc.commandId == (UInt16)OverClockCommandID.COMMAND_BENCHMARK_PERCENT_DONE)
             {
                 // The payload is a double at offset 0 and becomes the bar value directly, so it
                 // must fall within the bar's range.
                 ProgressBarBenchmark.Value = (double)BitConverter.ToDouble(rc.Data, 0);
             }
             // Set Benchmark Result
-            else if (rc.commandId == 0xB4)
+            else if (rc.commandId == (UInt16)OverClockCommandID.COMMAND_BENCHMARK_RUN_COMPLETE)
             {
                 // This runs for every result message, ahead of the duplicate check, so the tuning
                 // page is re-enabled and timing is sent each time.
@@ -334,7 +334,7 @@ namespace OverClock
                 // if result messages repeat.
                 isTutorial = false;
             }
-            else if ( rc.commandId == 0xBb )
+            else if (rc.commandId == (UInt16)OverClockCommandID.COMMAND_GET_WATCHDOG_FAILED)
             {
                 bool result = (bool)CruiserUtility.Utility.RawDeserialize(rc.Data, 0,
                     typeof(bool));

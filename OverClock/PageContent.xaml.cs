@@ -340,14 +340,14 @@ namespace OverClock
         /// </summary>
         private void PipeClient_DataReceived(object sender, PipeClient.PipeData rc)
         {
-            if (rc.commandId == 0xBa)
+            if (rc.commandId == (UInt16)OverClockCommandID.COMMAND_GET_CPU_USAGE)
             {
                 int cpuUtil = (int)CruiserUtility.Utility.RawDeserialize(rc.Data, 0, 
                     typeof(int));
                 CpuUtilization = cpuUtil.ToString();
             }
             // Get Monitoring value
-            else if (rc.commandId == 0xB5)
+            else if (rc.commandId == (UInt16)OverClockCommandID.COMMAND_GET_MONITORING_DATA)
             {
                 // One reply code carries any monitored value. The Id inside picks the readout, and
                 // ids with no branch are dropped.
@@ -377,7 +377,7 @@ namespace OverClock
                 }
             }
             // Get core count
-            else if (rc.commandId == 0xb6)
+            else if (rc.commandId == (UInt16)OverClockCommandID.COMMAND_GET_PHYSICAL_CORES)
             {
                 uint coreCount = (uint)CruiserUtility.Utility.RawDeserialize(rc.Data, 0,
                     typeof(uint));
