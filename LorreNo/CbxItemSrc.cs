@@ -39,7 +39,7 @@ namespace LorreNo
         /// </summary>
         public CbxItemSrc Copy()
         {
-            return (new CbxItemSrc   
+            return new CbxItemSrc
                     {
                         StrMacroName            = String.Copy(this.StrMacroName),
                         RowVisiable             = this.RowVisiable,
@@ -48,7 +48,7 @@ namespace LorreNo
                         UserInputKeys           = (KeyCollection)this.UserInputKeys.Clone(),
                         DelayOption             = this.DelayOption,
                         FixedDelay              = this.FixedDelay
-                    });
+                    };
         }
         public string StrMacroName
         {

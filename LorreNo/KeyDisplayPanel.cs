@@ -154,7 +154,7 @@ namespace LorreNo
                 // With no match the list holds only this button's index.
                 if (type == KeyInfoType.KeyDown)
                 {
-                    args.ItemIndices.Insert(0, (int)((Button)sender).Tag);
+                    args.ItemIndices.Insert(0, tag);
                     for (int i = tag + 1; i < itemsControlKeys.Items.Count; i++)
                     {
                         var btn = itemsControlKeys.Items[i] as Button;
@@ -167,7 +167,7 @@ namespace LorreNo
                 }
                 else if (type == KeyInfoType.KeyUp)
                 {
-                    args.ItemIndices.Add((int)((Button)sender).Tag);
+                    args.ItemIndices.Add(tag);
                     for (int i = tag - 1; i >= 0; i--)
                     {
                         var btn = itemsControlKeys.Items[i] as Button;
@@ -318,7 +318,7 @@ namespace LorreNo
                 // Builds ItemIndices with the same pairing and ordering as ButtonKey_Click.
                 if (type == KeyInfoType.KeyDown)
                 {
-                    args.ItemIndices.Insert(0, (int)((Button)sender).Tag);
+                    args.ItemIndices.Insert(0, tag);
                     for (int i = tag + 1; i < itemsControlKeys.Items.Count; i++)
                     {
                         var btn = itemsControlKeys.Items[i] as Button;
@@ -331,7 +331,7 @@ namespace LorreNo
                 }
                 else if (type == KeyInfoType.KeyUp)
                 {
-                    args.ItemIndices.Add((int)((Button)sender).Tag);
+                    args.ItemIndices.Add(tag);
                     for (int i = tag - 1; i >= 0; i--)
                     {
                         var btn = itemsControlKeys.Items[i] as Button;

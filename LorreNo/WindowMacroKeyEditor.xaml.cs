@@ -405,12 +405,10 @@ namespace LorreNo
             double dpi  = NativeCodeLibrary.NativeCodeLib1.GetSystemDPI();
 
             //// Change current window's size
-            System.Windows.Interop.HwndSource window    = (System.Windows.Interop.HwndSource)(System.Windows.Interop.HwndSource.FromHwnd(new System.Windows.Interop.WindowInteropHelper(this).Handle));   
+            System.Windows.Interop.HwndSource window    = System.Windows.Interop.HwndSource.FromHwnd(new System.Windows.Interop.WindowInteropHelper(this).Handle);
             System.Drawing.Rectangle sb     = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
-            System.Drawing.Graphics graphics = System.Drawing.Graphics.FromHwnd(IntPtr.Zero);
 
             wpfDPI                          = 96.0 * window.CompositionTarget.TransformFromDevice.M11;
-            graphics.Dispose();
                                                                                                
             currentDPI                      = dpi;
 
@@ -419,7 +417,7 @@ namespace LorreNo
 
             // Ratio of the primary screen's reported width to its physical width. Example: 1280 /
             // 1920 gives 0.667, so the 640x480 window becomes about 427x320.
-            scaleFactor                     = (double)sb.Width / (double)physicalScreenResW;
+            scaleFactor                     = (double)sb.Width / physicalScreenResW;
 
             // The window size and the content scale use the same factor, so the layout still fits
             // the window.

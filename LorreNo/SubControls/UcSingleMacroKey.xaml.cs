@@ -557,7 +557,7 @@ namespace LorreNo.SubControls
             // Edit/Delete grid, that grid's parent is the cell grid, and Children[0] of the cell
             // grid is the Label. Changing the cell template's nesting or child order breaks this
             // lookup. The match is case-sensitive and takes the first equal name.
-            CbxItemSrc curItem = (dgMacro.ItemsSource as ObservableCollection<CbxItemSrc>).FirstOrDefault(x => x.StrMacroName.Equals(((((((((btn.Parent as Grid).Parent) as Grid).Children[0]) as Label).Content).ToString()))));
+            CbxItemSrc curItem = (dgMacro.ItemsSource as ObservableCollection<CbxItemSrc>).FirstOrDefault(x => x.StrMacroName.Equals((((btn.Parent as Grid).Parent as Grid).Children[0] as Label).Content.ToString()));
             CurEditSrc = curItem;
             switch (btn.Name)
             {
@@ -836,7 +836,7 @@ namespace LorreNo.SubControls
         private void DataGridTextColumn_MouseEnter(object sender, MouseEventArgs e)
         {
             //sender는 DataGridRow 임 
-            (((sender as DataGridRow).Item as CbxItemSrc).EdVisiable) = Visibility.Visible;
+            ((sender as DataGridRow).Item as CbxItemSrc).EdVisiable = Visibility.Visible;
         }
         /// <summary>
         /// Hides the Edit and Delete buttons that MouseEnter shows through the row item's
@@ -844,7 +844,7 @@ namespace LorreNo.SubControls
         /// </summary>
         private void DataGridTextColumn_MouseLeave(object sender, MouseEventArgs e)
         {
-            (((sender as DataGridRow).Item as CbxItemSrc).EdVisiable) = Visibility.Collapsed;
+            ((sender as DataGridRow).Item as CbxItemSrc).EdVisiable = Visibility.Collapsed;
         }
 
         private void cbx_GotFocus(object sender, RoutedEventArgs e)
@@ -857,14 +857,14 @@ namespace LorreNo.SubControls
         {
             // Highlights the key label while the pointer is over its row.
             Grid gdSelect = sender as Grid;
-            Label lb = ((gdSelect.Children[0])) as Label;
+            Label lb = gdSelect.Children[0] as Label;
             lb.Foreground = (SolidColorBrush)conv.ConvertFromString("#f9350f");
         }
         private void gdPKey_MouseLeave(object sender, MouseEventArgs e)
         {
             Grid gdSelect = sender as Grid;
-            Label lb = ((gdSelect.Children[0])) as Label;
-            ComboBox cb = ((gdSelect.Children[1])) as ComboBox;
+            Label lb = gdSelect.Children[0] as Label;
+            ComboBox cb = gdSelect.Children[1] as ComboBox;
             // Children[0] is the key Label and Children[1] the ComboBox, following the row grid's
             // layout in XAML. An unassigned row goes back to grey and an assigned one to light.
             if (cb.SelectedIndex == p1Item.Count() - 1)
