@@ -85,7 +85,7 @@ namespace OverClock
             BitConverter.GetBytes(proposal.Id).CopyTo(command.Data, offset);
             offset += sizeof(UInt32);
             BitConverter.GetBytes(proposal.Value).CopyTo(command.Data, offset);
-            offset += sizeof(Int32);
+            offset += sizeof(Single);
             BitConverter.GetBytes(proposal.Reboot).CopyTo(command.Data, offset);
             offset += sizeof(Boolean);
             BitConverter.GetBytes(proposal.Result).CopyTo(command.Data, offset);

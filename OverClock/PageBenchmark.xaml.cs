@@ -282,7 +282,7 @@ namespace OverClock
             {
                 // The payload is a double at offset 0 and becomes the bar value directly, so it
                 // must fall within the bar's range.
-                ProgressBarBenchmark.Value = (double)BitConverter.ToDouble(rc.Data, 0);
+                ProgressBarBenchmark.Value = BitConverter.ToDouble(rc.Data, 0);
             }
             // Set Benchmark Result
             else if (rc.commandId == (UInt16)OverClockCommandID.COMMAND_BENCHMARK_RUN_COMPLETE)

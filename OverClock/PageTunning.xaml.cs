@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
-using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -270,7 +269,7 @@ namespace OverClock
             // DisplayValue. The slider's ValueChanged handler keeps the two equal.
             if (this.ProcessorCoreRatio != null && this.SliderProcessorCoreRatio.Value != this.ProcessorCoreRatio.ActiveValue)
             {
-                CruiserTuningProposal proposal = new CruiserTuningProposal(this.processorCoreRatio.Id, (float)(Convert.ToDouble(this.processorCoreRatio.DisplayValue)), this.processorCoreRatio.RequiresReboot);
+                CruiserTuningProposal proposal = new CruiserTuningProposal(this.processorCoreRatio.Id, (float)Convert.ToDouble(this.processorCoreRatio.DisplayValue), this.processorCoreRatio.RequiresReboot);
                 if (this.pipeClient != null)
                 {
                     this.pipeClient.Tuning(proposal);
@@ -285,12 +284,12 @@ namespace OverClock
                     // written with the same ToString format and culture as ActiveValue.
                     if (this.CpuCores[i].DisplayValue != this.CpuCores[i].ActiveValue.ToString())
                     {
-                        CruiserTuningProposal proposal = new CruiserTuningProposal(this.CpuCores[i].Id, (float)(Convert.ToDouble(this.CpuCores[i].DisplayValue)), this.CpuCores[i].RequiresReboot);
+                        CruiserTuningProposal proposal = new CruiserTuningProposal(this.CpuCores[i].Id, (float)Convert.ToDouble(this.CpuCores[i].DisplayValue), this.CpuCores[i].RequiresReboot);
                         if (this.pipeClient != null)
                         {
                             this.pipeClient.Tuning(proposal);
                         }
-                        float tempVal = (float)(Convert.ToDouble(CpuCores[i].DisplayValue));
+                        float tempVal = (float)Convert.ToDouble(CpuCores[i].DisplayValue);
 
                         // Anything not above the active value is reported as a decrease.
                         if (CpuCores[i].ActiveValue < tempVal)
@@ -315,13 +314,13 @@ namespace OverClock
             {
                 // The raw slider value is sent here, not the 5 mV-rounded value used for the
                 // button state.
-                CruiserTuningProposal proposal = new CruiserTuningProposal(this.CoreVotage.Id, (float)(this.SliderCoreVoltage.Value), this.CoreVotage.RequiresReboot);
+                CruiserTuningProposal proposal = new CruiserTuningProposal(this.CoreVotage.Id, (float)this.SliderCoreVoltage.Value, this.CoreVotage.RequiresReboot);
                 if (this.pipeClient != null)
                 {
                     this.pipeClient.Tuning(proposal);
                 }
 
-                float tempVal = (float)(SliderCoreVoltage.Value);
+                float tempVal = (float)SliderCoreVoltage.Value;
                 if (CoreVotage.ActiveValue < tempVal)
                 {                    
                     GAUtil.SetCustomDimension(19, "Overclocking_Intel");
@@ -338,13 +337,13 @@ namespace OverClock
             }
             if (this.processorCacheRatio != null && this.SliderProcessorCacheRatio.Value != this.processorCacheRatio.ActiveValue)
             {
-                CruiserTuningProposal proposal = new CruiserTuningProposal(this.processorCacheRatio.Id, (float)(Convert.ToDouble(this.ProcessorCacheRatio.DisplayValue)), this.processorCacheRatio.RequiresReboot);
+                CruiserTuningProposal proposal = new CruiserTuningProposal(this.processorCacheRatio.Id, (float)Convert.ToDouble(this.ProcessorCacheRatio.DisplayValue), this.processorCacheRatio.RequiresReboot);
                 if (this.pipeClient != null)
                 {
                     this.pipeClient.Tuning(proposal);
                 }
 
-                float tempVal = (float)(SliderProcessorCacheRatio.Value);
+                float tempVal = (float)SliderProcessorCacheRatio.Value;
                 if (processorCacheRatio.ActiveValue < tempVal)
                 {                    
                     GAUtil.SetCustomDimension(19, "Overclocking_Intel");
@@ -433,9 +432,9 @@ namespace OverClock
             // Round to three decimals first, so that a value like 1.2349999 becomes 1.235 instead
             // of dropping to 1.234. Then floor to a whole 5 mV step. Example: 1.2374 gives 1237,
             // then 5 * floor(1237 / 5) = 1235, which is 1.235 V.
-            double coreVol = (Math.Floor(Math.Round(SliderCoreVoltage.Value, 3) * 1000));
-            coreVol = (5* Math.Floor((coreVol) / 5));
-            coreVol = (coreVol)/1000;
+            double coreVol = Math.Floor(Math.Round(SliderCoreVoltage.Value, 3) * 1000);
+            coreVol = 5 * Math.Floor(coreVol / 5);
+            coreVol = coreVol / 1000;
             // The final Round strips float noise from the division by 1000, so the comparisons
             // below see exactly three decimals.
             coreVol = System.Math.Round(coreVol, 3);
@@ -760,24 +759,24 @@ namespace OverClock
                 {
                     switch (id)
                     {
-                        case ((uint)CONTROL_ID.PROCESSOR_VOLTAGE_OVERRIDE_TARGET):
-                        case ((uint)CONTROL_ID.PROCESSOR_CORE_RATIO):
-                        case ((uint)CONTROL_ID.CORE_RATIO_01):
-                        case ((uint)CONTROL_ID.CORE_RATIO_02):
-                        case ((uint)CONTROL_ID.CORE_RATIO_03):
-                        case ((uint)CONTROL_ID.CORE_RATIO_04):
-                        case ((uint)CONTROL_ID.CORE_RATIO_05):
-                        case ((uint)CONTROL_ID.CORE_RATIO_06):
-                        case ((uint)CONTROL_ID.CORE_RATIO_07):
-                        case ((uint)CONTROL_ID.CORE_RATIO_08): 
-                        case ((uint)CONTROL_ID.CORE_RATIO_09): 
-                        case ((uint)CONTROL_ID.CORE_RATIO_10):
+                        case (uint)CONTROL_ID.PROCESSOR_VOLTAGE_OVERRIDE_TARGET:
+                        case (uint)CONTROL_ID.PROCESSOR_CORE_RATIO:
+                        case (uint)CONTROL_ID.CORE_RATIO_01:
+                        case (uint)CONTROL_ID.CORE_RATIO_02:
+                        case (uint)CONTROL_ID.CORE_RATIO_03:
+                        case (uint)CONTROL_ID.CORE_RATIO_04:
+                        case (uint)CONTROL_ID.CORE_RATIO_05:
+                        case (uint)CONTROL_ID.CORE_RATIO_06:
+                        case (uint)CONTROL_ID.CORE_RATIO_07:
+                        case (uint)CONTROL_ID.CORE_RATIO_08: 
+                        case (uint)CONTROL_ID.CORE_RATIO_09: 
+                        case (uint)CONTROL_ID.CORE_RATIO_10:
                             if (pipeClient != null)
                             {
                                 this.pipeClient.GetTuningControl(id);
                             }                            
                             break;
-                        case ((uint)CONTROL_ID.PROCESSOR_CACHE_RATIO):
+                        case (uint)CONTROL_ID.PROCESSOR_CACHE_RATIO:
                             if (pipeClient != null)
                             {
                                 this.pipeClient.GetTuningControl((UInt32)CONTROL_ID.PROCESSOR_CACHE_RATIO);
