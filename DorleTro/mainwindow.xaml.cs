@@ -129,13 +129,12 @@ namespace DorleTro
             backgroundWorker.RunWorkerCompleted += BackgroundWorker_RunWorkerCompleted;
 
 
-            int number = 123;
             // RunWorkerAsync throws if the worker is still busy.
             if (!backgroundWorker.IsBusy)
             {
                 Logger(string.Format("{0} Start BackgroundWorker.RunWorkerAsync", MethodBase.GetCurrentMethod().Name));
 
-                backgroundWorker.RunWorkerAsync(number);
+                backgroundWorker.RunWorkerAsync(123);
             }
             
 
@@ -555,13 +554,12 @@ namespace DorleTro
             this.tryagain_button1.Visibility = System.Windows.Visibility.Hidden;
             UpdateTextContentTextBlock.Text = this.Resources["LangToasterDownloading"].ToString(); 
 
-            int number = 123;
             // The retry reuses the same worker. DoWork clears ErrorFlag when it starts.
             if (!backgroundWorker.IsBusy)
             {
                 Logger(string.Format("{0} Start BackgroundWorker.RunWorkerAsync", MethodBase.GetCurrentMethod().Name));
 
-                backgroundWorker.RunWorkerAsync(number);
+                backgroundWorker.RunWorkerAsync(123);
             }
 
             Logger(string.Format("{0}: end", MethodBase.GetCurrentMethod().Name));
