@@ -276,15 +276,13 @@ namespace OverClockAMD.Pages
         private bool InitUI()
         {
             #region add slider
-            string searchItmeName = "uiCPU";            
             // Both sliders are bounded by the hard-coded limits and placed at row 2, column 2 of
             // their 3x3 grids.
-            uiSlHorzCPU = new UISliderHorz(searchItmeName, UIType.CPU, hardCodeVol.Multipler_Min, hardCodeVol.Multipler_Max);
+            uiSlHorzCPU = new UISliderHorz("uiCPU", UIType.CPU, hardCodeVol.Multipler_Min, hardCodeVol.Multipler_Max);
             Grid.SetColumn(uiSlHorzCPU, 2);
             Grid.SetRow(uiSlHorzCPU, 2);
             cpuGrid.Children.Add(uiSlHorzCPU);
-            searchItmeName = "uiVolt";            
-            uiSlHorzVolt = new UISliderHorz(searchItmeName, UIType.Voltage, hardCodeVol.Voltage_Min, hardCodeVol.Voltage_Max);
+            uiSlHorzVolt = new UISliderHorz("uiVolt", UIType.Voltage, hardCodeVol.Voltage_Min, hardCodeVol.Voltage_Max);
             Grid.SetColumn(uiSlHorzVolt, 2);
             Grid.SetRow(uiSlHorzVolt, 2);
             voteageGrid.Children.Add(uiSlHorzVolt);
@@ -382,7 +380,6 @@ namespace OverClockAMD.Pages
             RadioButton rd = sender as RadioButton;
             string regName = string.Empty;
             string[] sArray = null;
-            string str = string.Empty;
             Microsoft.Win32.RegistryKey key = null;
             key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(AMDOCREGPATH, false);
             // Any button whose name contains "C" is the current profile. It has no registry slot,
