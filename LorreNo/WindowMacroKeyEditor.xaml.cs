@@ -16,14 +16,15 @@ namespace LorreNo
         #region member data
 
         /// <summary>
-        /// Working copy that the dialog edits and binds to. It is created from temp on Loaded.
+        /// Working copy that the dialog edits and binds to. It is created from dataSource on
+        /// Loaded.
         /// </summary>
         private CbxItemSrc      macroProfile;
         /// <summary>
         /// The item passed in by the caller. It is null when creating a new macro, and it is only
         /// read, never edited.
         /// </summary>
-        private CbxItemSrc      temp;
+        private CbxItemSrc      dataSource;
 
         /// <summary>
         /// False right after Record is clicked, so the first key after starting or resuming gets no
@@ -74,7 +75,7 @@ namespace LorreNo
             ButtonSave.Click                += ButtonSave_Click;
             ButtonCancel.Click              += ButtonCancel_Click;
 
-            temp                            = dataSource;
+            this.dataSource                 = dataSource;
 
             ButtonClear.Click               += ButtonClear_Click;
             
@@ -379,14 +380,14 @@ namespace LorreNo
         }
 
         /// <summary>
-        /// A non-null temp means editing an existing macro. The dialog works on a copy, so the
-        /// caller's item stays untouched until Saved hands back a copy.
+        /// A non-null dataSource means editing an existing macro. The dialog works on a copy, so
+        /// the caller's item stays untouched until Saved hands back a copy.
         /// </summary>
         void WindowMacroKeyEditor_Loaded(object sender, RoutedEventArgs e)
         {
-            if (this.temp != null)
+            if (this.dataSource != null)
             {
-                this.MacroProfile           = temp.Copy();
+                this.MacroProfile           = dataSource.Copy();
 
                 this.mode                   = MacroKeyEditorMode.MODIFY;
                  
@@ -570,7 +571,7 @@ namespace LorreNo
                             e1.mode                        = this.mode;
                             e1.item                        = MacroProfile.Copy();
                             // This comparison is case-sensitive, unlike the duplicate check above.
-                            if (this.macroProfile.StrMacroName == this.temp.StrMacroName)
+                            if (this.macroProfile.StrMacroName == this.dataSource.StrMacroName)
                             {
                                 this.Saved(this, e1, false);
                             }
