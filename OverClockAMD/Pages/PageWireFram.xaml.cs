@@ -85,7 +85,7 @@ namespace OverClockAMD.Pages
                 switch ((OverClockCommandID)rc.commandId)
                 {
                     case OverClockCommandID.COMMAND_X:
-                        if (rc.commandId != 1)
+                        if (rc.commandId != (UInt16)OverClockCommandID.COMMAND_X)
                         {
                             this.Background = Brushes.Blue;
                         }
@@ -232,7 +232,7 @@ namespace OverClockAMD.Pages
                         if (key != null) key.Close();
                         break;
                     default:
-                        if (rc.commandId != 1)
+                        if (rc.commandId != (UInt16)OverClockCommandID.COMMAND_X)
                         {
                             this.Background = Brushes.Blue;
                         }
